@@ -1,0 +1,65 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace LANBERIO {
+    public sealed partial class StringFormulaParser {
+        #region "构造和析构"
+        private StringBuilder m_sb;
+        private SortedList<string, object> m_map;
+        private void Initial() {
+            this.m_sb = new StringBuilder();
+            this.m_map = new SortedList<string, object>();
+        }
+        /// <summary>
+        /// Shared across all instances.
+        /// </summary>
+        private static Regex m_r = null;
+        public StringFormulaParser(string strFormula)
+        {
+            Initial();
+            this.m_sb.Append(strFormula);
+        }
+        public StringFormulaParser() {
+            Initial();
+        }
+        #endregion
+
+        #region "属性接口"
+        public List<string> Variables {
+            get {
+                // Lists only the names assigned through the indexer, in sorted key order.
+                return new List<string>(m_map.Keys);
+            }
+        }
+
+        public object this[string strVar]
+        {
+            set
+            {
+                // Assigning again to the same name overwrites the earlier value.
+                m_map[strVar] = value;
+            }
+        }
+
+        public string Formula
+        {
+            get { return m_sb.ToString(); }
+        }
+        #endregion
+
+        public string CalculateString()
+        {
+            // The cast throws when the evaluated result is not a string.
+            return (string)Calculate(true);
+        }
+
+        public Decimal CalculateDecimal()
+        {
+            // The cast throws when the evaluated result is not a boxed decimal.
+            return (Decimal)Calculate(false);
+        }
+    }
+}
