@@ -104,6 +104,19 @@ namespace LANBERIO
             }
         }
         /// <summary>
+        /// 返回传入公历时间的日汉字表示
+        /// 如：十一日
+        /// </summary>
+        public string Day
+        {
+            get
+            {
+                string[] tens = { "", "十", "二十", "三十" };
+                int day = this.m_dt.Day;
+                return tens[day / 10] + (day % 10 == 0 ? "" : new string(ChineseCalendarNumberConvert.UIntToChineseMonth(day % 10), 1)) + "日";
+            }
+        }
+        /// <summary>
         /// 返回传入公历时间的日期汉字表示（年、月、日）
         /// </summary>
         public string Date
@@ -175,6 +188,39 @@ namespace LANBERIO
             }
         }
         /// <summary>
+        /// 返回农历年
+        /// 如：农历一九六五年
+        /// </summary>
+        public string LunarYear
+        {
+            get
+            {
+                StringBuilder ret = new StringBuilder("农历");
+                foreach (char ch in m_calendar.GetYear(this.m_dt).ToString())
+                {
+                    ret.Append("〇一二三四五六七八九"[ch - '0']);
+                }
+                return ret.Append('年').ToString();
+            }
+        }
+        /// <summary>
+        /// 返回农历日
+        /// 如：初一、十一、廿二、三十
+        /// </summary>
+        public string LunarDay
+        {
+            get
+            {
+                string[] tens = { "初", "十", "廿", "三" };
+                int day = m_calendar.GetDayOfMonth(this.m_dt);
+                if (day % 10 == 0)
+                {
+                    return day == 10 ? "初十" : (day == 20 ? "二十" : "三十");
+                }
+                return tens[day / 10] + new string(ChineseCalendarNumberConvert.UIntToChineseMonth(day % 10), 1);
+            }
+        }
+        /// <summary>
         /// 返回传入公历阳历对应的农历日期
         /// 如：农历一九六五年十月廿二 
         /// </summary>
@@ -186,6 +232,27 @@ namespace LANBERIO
                 string monthcname = this.LunarMonth;
                 return LunarYear + monthcname + daycname;
             }
+        }
+    }
+
+    /// <summary>
+    /// 数字到月份汉字的转换
+    /// </summary>
+    public static class ChineseCalendarNumberConvert
+    {
+        /// <summary>
+        /// 1到12：一…十、冬、腊
+        /// </summary>
+        public static char UIntToChineseMonth(int n)
+        {
+            return "〇一二三四五六七八九十冬腊"[n];
+        }
+        /// <summary>
+        /// 农历月名：正、二…十、冬、腊
+        /// </summary>
+        public static char[] LunarToChineseMonth(int n)
+        {
+            return new char[] { n == 1 ? '正' : UIntToChineseMonth(n) };
         }
     }
 }

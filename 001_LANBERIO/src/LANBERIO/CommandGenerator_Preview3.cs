@@ -2,6 +2,7 @@ namespace LANBERIO;
 
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Data;
 using System.Data.Common;
 using Null = System.DBNull;
@@ -668,7 +669,8 @@ public abstract partial class CommandGenerator : IDisposable
         dcThis.Parameters.Add(dp);
     }
 
-    protected abstract string GetParameterName(int nParaIndex);
+    // SqlClient 的参数名须以 @ 开头；OLE DB 按位置绑定，名称不影响
+    protected virtual string GetParameterName(int nParaIndex) => "@p" + nParaIndex;
     protected abstract string GetParameterPlaceholder(int nParaIndex);
     protected abstract void GetDbTypeByType(DbParameter dp, System.Type type);
 
@@ -699,6 +701,99 @@ public abstract partial class CommandGenerator : IDisposable
         set
         {
             _bUpdateKeyUseOriginal = value;
+        }
+    }
+
+    ///<summary>生成Insert命令：除忽略列和自动增加列外的全部列，取Current值</summary>
+    private void CreateInsertCommand()
+    {
+        DbCommand cmd = CreateCommand();
+        StringBuilder sbFields = new StringBuilder();
+        StringBuilder sbValues = new StringBuilder();
+        int nParaIndex = 0;
+        foreach(DataColumn dc in m_dtTable.Columns)
+        {
+            if(IsColumnIgnore(dc) || IsAutoIncrement(dc))
+            {
+                continue;
+            }
+            if(nParaIndex > 0)
+            {
+                sbFields.Append(',');
+                sbValues.Append(',');
+            }
+            sbFields.Append(dc.ColumnName);
+            sbValues.Append(GetParameterPlaceholder(nParaIndex));
+            AddDbParameter(cmd, nParaIndex++, dc, DataRowVersion.Current);
+        }
+        cmd.CommandText = $"INSERT INTO {m_strTableName} ({sbFields}) VALUES ({sbValues})";
+        m_cmdInsert = cmd;
+    }
+
+    ///<summary>生成Delete命令：按主键，取Original值</summary>
+    private void CreateDeleteCommand()
+    {
+        DbCommand cmd = CreateCommand();
+        StringBuilder sb = new StringBuilder($"DELETE FROM {m_strTableName}");
+        int nParaIndex = 0;
+        AppendKeyWhere(cmd, sb, ref nParaIndex, DataRowVersion.Original);
+        cmd.CommandText = sb.ToString();
+        m_cmdDelete = cmd;
+    }
+
+    ///<summary>生成Update命令：修改过的列（SetAllValues时为全部列）加强制更新列，没有可更新的列时为null</summary>
+    private void CreateUpdateCommand(DataRow dr)
+    {
+        m_cmdUpdate?.Dispose();
+        m_cmdUpdate = null;
+
+        DbCommand cmd = CreateCommand();
+        StringBuilder sb = new StringBuilder($"UPDATE {m_strTableName} SET ");
+        int nParaIndex = 0;
+        foreach(DataColumn dc in m_dtTable.Columns)
+        {
+            bool bSet = IsFUFColumn(dc);
+            if(!bSet && !IsColumnIgnore(dc) && !IsAutoIncrement(dc))
+            {
+                bSet = _bSetAllValues || !object.Equals(dr[dc, DataRowVersion.Original], dr[dc, DataRowVersion.Current]);
+            }
+            if(bSet)
+            {
+                if(nParaIndex > 0)
+                {
+                    sb.Append(',');
+                }
+                sb.Append(dc.ColumnName).Append('=').Append(GetParameterPlaceholder(nParaIndex));
+                AddDbParameter(cmd, nParaIndex++, dc, DataRowVersion.Current);
+            }
+        }
+        if(nParaIndex == 0)
+        {
+            cmd.Dispose();
+            return;
+        }
+        AppendKeyWhere(cmd, sb, ref nParaIndex, _bUpdateKeyUseOriginal ? DataRowVersion.Original : DataRowVersion.Current);
+        cmd.CommandText = sb.ToString();
+        m_cmdUpdate = cmd;
+    }
+
+    ///<summary>加入按主键的条件，没有主键时抛出异常，以免更新或删除全部行</summary>
+    private void AppendKeyWhere(DbCommand cmd, StringBuilder sb, ref int nParaIndex, DataRowVersion drv)
+    {
+        if(m_aPKFields == null || m_aPKFields.Count == 0)
+        {
+            cmd.Dispose();
+            throw new Exception("没有主键字段，不能生成Update或Delete命令");
+        }
+        string strAnd = " WHERE ";
+        foreach(DataColumn dc in m_dtTable.Columns)
+        {
+            if(IsPKColumn(dc))
+            {
+                sb.Append(strAnd).Append(dc.ColumnName).Append('=').Append(GetParameterPlaceholder(nParaIndex));
+                AddDbParameter(cmd, nParaIndex++, dc, drv);
+                strAnd = " AND ";
+            }
         }
     }
 

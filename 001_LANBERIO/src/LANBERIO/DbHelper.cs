@@ -15,6 +15,26 @@ namespace LANBERIO {
         private readonly msclr.AutoHandle m_trans;
         private bool m_bNeedDispose;
 
+        #region "构造"
+        /// <summary>
+        /// 由连接字符串创建并打开连接，本对象负责释放该连接
+        /// </summary>
+        protected DbHelper(string strLinkStr) {
+            this.m_trans = new msclr.AutoHandle();
+            this.m_con = CreateConnection(strLinkStr);
+            this.m_con.Open();
+            this.m_bNeedDispose = true;
+        }
+        /// <summary>
+        /// 使用调用者的连接，保持其状态，不负责释放
+        /// </summary>
+        protected DbHelper(System.Data.Common.DbConnection con) {
+            this.m_trans = new msclr.AutoHandle();
+            this.m_con = con;
+            this.m_bNeedDispose = false;
+        }
+        #endregion
+
         #region "抽象类型及不同库对应的实现类型"
 
         public abstract System.Data.Common.DbConnection CreateConnection(string strLinkStr);

@@ -29,6 +29,14 @@ namespace LANBERIO
                 this.m_eType=eType;
                 this.m_dValue=0;
             }
+            /// <summary>
+            /// 常数在表达式中的写法：固定格式且总带小数点，使表达式按decimal计算
+            /// </summary>
+            public static string Decimal2String(decimal dValue)
+            {
+                string str = dValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return str.IndexOf('.') < 0 ? str + ".0" : str;
+            }
         }
         private enum TypeEnum {
             Variable,//变量
@@ -290,6 +298,35 @@ namespace LANBERIO
             }
             strRet = sb.ToString();
             return strRet;
+        }
+
+        /// <summary>
+        /// 表达式引擎不按数字、名称、操作符或括号理解的字符
+        /// </summary>
+        private static readonly char[] m_aChars = { '[', ']', '\'', '"', '#', '{', '}', '\\', ';', ':', '?', '&', '|', '^', '~', '$', '@', '`' };
+        private char[] Chars {
+            get {
+                return m_aChars;
+            }
+        }
+
+        /// <summary>
+        /// 提交暂存的文本：数字为常数，FunctionArray中的为函数，其它为变量
+        /// </summary>
+        private void CheckLast(ref string strVariant)
+        {
+            if (strVariant.Length == 0) {
+                return;
+            }
+            decimal dValue;
+            if (decimal.TryParse(strVariant, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out dValue)) {
+                this.m_asArray.Add(new Symbol(dValue));
+            } else if (FunctionArray.Contains(strVariant.ToUpperInvariant())) {
+                this.m_asArray.Add(new Symbol(strVariant, TypeEnum.Function));
+            } else {
+                this.m_asArray.Add(new Symbol(strVariant, TypeEnum.Variable));
+            }
+            strVariant = "";
         }
 
         private int GetCharIndex(char ch)

@@ -50,6 +50,26 @@ namespace LANBERIO {
         }
         #endregion
 
+        /// <summary>
+        /// 用赋值的变量替换公式中的同名名称（字符串加引号），引号内的文本和其它名称保持不变
+        /// </summary>
+        private object Calculate(bool bString)
+        {
+            if (m_r == null) {
+                m_r = new Regex(@"'(?:[^']|'')*'|\d[\w.]*|[^\W\d]\w*");
+            }
+            string strExpression = m_r.Replace(this.Formula, delegate(Match m) {
+                object value;
+                if (!this.m_map.TryGetValue(m.Value, out value)) {
+                    return m.Value;
+                }
+                string str = value as string;
+                return str != null ? "'" + str.Replace("'", "''") + "'" : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            });
+            FormulaParser.SetColumnExpression(strExpression, bString);
+            return FormulaParser.GetValue(bString);
+        }
+
         public string CalculateString()
         {
             // The cast throws when the evaluated result is not a string.

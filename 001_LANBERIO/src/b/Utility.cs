@@ -1003,6 +1003,31 @@ namespace LANBERIO.CommonTools
 			SetPNGRegionToForm(img, form, 255);
 		}
 
+		/// <summary>
+		/// 窗体只保留图片中透明度不小于alpha的像素
+		/// </summary>
+		public static void SetPNGRegionToForm(Bitmap img, Form form, int alpha)
+		{
+			Region region = new Region();
+			region.MakeEmpty();
+			for (int y = 0; y < img.Height; y++)
+			{
+				for (int x = 0; x < img.Width; x++)
+				{
+					int x0 = x;
+					while (x < img.Width && img.GetPixel(x, y).A >= alpha)
+					{
+						x++;
+					}
+					if (x > x0)
+					{
+						region.Union(new Rectangle(x0, y, x - x0, 1));
+					}
+				}
+			}
+			form.Region = region;
+		}
+
 		public static void JustDoIt20081121()
 		{
 		}
