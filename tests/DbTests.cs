@@ -124,6 +124,27 @@ public class DbTests
     }
 
     [Fact]
+    public void CommandGeneratorSendsEveryColumnType()
+    {
+        using (var db = new SqlHelper(s_strConnection.Value))
+        {
+            db.ExecuteNonQuery("CREATE TABLE V (ID int primary key, Big bigint, Flag bit, Ratio float, Stamp datetime, Amount decimal(12,4), Name nvarchar(20))");
+            DataTable dt = db.GetDataTable("SELECT * FROM V");
+            dt.TableName = "V";
+            var stamp = new DateTime(2024, 2, 29, 13, 45, 30, 500);
+            dt.Rows.Add(7, 5000000000L, true, 0.25, stamp, -12.3456m, "名字");
+            dt.Rows.Add(8, null, null, null, null, null, null);
+            using (CommandGenerator gen = db.CreateCommandGenerator(dt))
+            {
+                gen.Execute(db.Connection, null, false);
+            }
+            DataTable saved = db.GetDataTable("SELECT * FROM V ORDER BY ID");
+            Assert.Equal(new object[] { 7, 5000000000L, true, 0.25, stamp, -12.3456m, "名字" }, saved.Rows[0].ItemArray);
+            Assert.All(saved.Rows[1].ItemArray, o => Assert.True(o == DBNull.Value || o.Equals(8)));
+        }
+    }
+
+    [Fact]
     public void UpdateRulesForKeysAndUnchangedRows()
     {
         using (var db = Open("U"))

@@ -37,18 +37,26 @@ namespace SqlServerStandIn {
 				byte[] message;
 				while ((message = ReadMessage(out type)) != null) {
 					TdsWriter reply = new TdsWriter();
-					switch (type) {
-						case 0x12: WritePreLogin(reply); break;
-						case 0x10: WriteLoginAck(reply); break;
-						case 0x01: ExecuteBatch(message, reply); break;
-						case 0x03: ExecuteRpc(message, reply); break;
-						case 0x0E: ExecuteTransactionRequest(message, reply); break;
-						case 0x06: WriteDone(reply, TokenDone, DoneAttention, 0, 0); break;
-						default: WriteError(reply, "Unsupported TDS packet type " + type); WriteDone(reply, TokenDone, DoneError, 0, 0); break;
+					try {
+						switch (type) {
+							case 0x12: WritePreLogin(reply); break;
+							case 0x10: WriteLoginAck(reply); break;
+							case 0x01: ExecuteBatch(message, reply); break;
+							case 0x03: ExecuteRpc(message, reply); break;
+							case 0x0E: ExecuteTransactionRequest(message, reply); break;
+							case 0x06: WriteDone(reply, TokenDone, DoneAttention, 0, 0); break;
+							default: throw new NotSupportedException("Unsupported TDS packet type " + type);
+						}
+					} catch (Exception e) when (!(e is IOException)) {
+						reply = new TdsWriter();
+						WriteError(reply, e.Message);
+						WriteDone(reply, TokenDone, DoneError, 0, 0);
 					}
 					Send(reply.ToArray());
 				}
-			} catch (IOException) {
+			} catch (Exception e) {
+				// the client went away; the listener goes on
+				Console.Error.WriteLine("stand-in session ended: " + e.Message);
 			} finally {
 				if (transaction != null)
 					transaction.Dispose();
@@ -167,38 +175,30 @@ namespace SqlServerStandIn {
 				else if (index > 1)
 					parameters.Add(new SqliteParameter(name, value));
 			}
-			if (!procedure.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase) || sql == null) {
-				WriteError(reply, "Only sp_executesql is supported, not " + procedure);
-				WriteDone(reply, TokenDoneProc, DoneError, 0, 0);
-				return;
-			}
+			if (!procedure.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase) || sql == null)
+				throw new NotSupportedException("Only sp_executesql is supported, not " + procedure);
 			Execute(sql, parameters, reply, true);
 		}
 
 		void ExecuteTransactionRequest(byte[] message, TdsWriter reply) {
 			TdsReader reader = new TdsReader(message, SkipAllHeaders(message));
 			ushort request = reader.UShort();
-			try {
-				if (request == 5) {
-					transaction = connection.BeginTransaction();
-					byte[] descriptor = BitConverter.GetBytes(++transactionId);
-					reply.Byte(0xE3).UShort(11).Byte(8).Byte(8).Bytes(descriptor).Byte(0);
-				} else if (request == 7 || request == 8) {
-					if (request == 7)
-						transaction.Commit();
-					else
-						transaction.Rollback();
-					transaction.Dispose();
-					transaction = null;
-					reply.Byte(0xE3).UShort(11).Byte((byte)(request == 7 ? 9 : 10)).Byte(0).Byte(8).Bytes(BitConverter.GetBytes(transactionId));
-				} else {
-					throw new NotSupportedException("Unsupported transaction request " + request);
-				}
-				WriteDone(reply, TokenDone, 0, 0, 0);
-			} catch (Exception e) {
-				WriteError(reply, e.Message);
-				WriteDone(reply, TokenDone, DoneError, 0, 0);
+			if (request == 5) {
+				transaction = connection.BeginTransaction();
+				byte[] descriptor = BitConverter.GetBytes(++transactionId);
+				reply.Byte(0xE3).UShort(11).Byte(8).Byte(8).Bytes(descriptor).Byte(0);
+			} else if (request == 7 || request == 8) {
+				if (request == 7)
+					transaction.Commit();
+				else
+					transaction.Rollback();
+				transaction.Dispose();
+				transaction = null;
+				reply.Byte(0xE3).UShort(11).Byte((byte)(request == 7 ? 9 : 10)).Byte(0).Byte(8).Bytes(BitConverter.GetBytes(transactionId));
+			} else {
+				throw new NotSupportedException("Unsupported transaction request " + request);
 			}
+			WriteDone(reply, TokenDone, 0, 0, 0);
 		}
 
 		void Execute(string sql, List<SqliteParameter> parameters, TdsWriter reply, bool rpc) {
