@@ -46,6 +46,8 @@ public class FormulaTests
         var e = new ValueParser("");
         Assert.False(e.Parse());
         Assert.Equal("公式为空", e.ErrorMsg);
+        var z = new FormulaParser("a/b");
+        Assert.True(z.Parse(), z.ErrorMsg);
 
         var m = new ValueParser("a+b");
         m.Values["a"] = 1; m.Values["b"] = 2;

@@ -190,58 +190,64 @@ public abstract partial class CommandGenerator : IDisposable
             bNeedCloseCon = true;
             trans = null;
         }
-        // Step mode runs all deletes, then all updates, then all inserts, so a key freed by a
-        // delete can be reused by an insert in the same batch.
-        if(bStepExecute)
+        try
         {
-            DataRow[] drs;
-            // Select returns a fixed array, so accepting changes on a row inside the loop does not
-            // disturb the iteration.
-            drs = m_dtTable.Select(null,null,DataViewRowState.Deleted);
-            for(int i=0;i<drs.Length;i++)
+            // Step mode runs all deletes, then all updates, then all inserts, so a key freed by a
+            // delete can be reused by an insert in the same batch.
+            if(bStepExecute)
             {
-                DataRow dr = drs[i];
-                Execute(dr,con,trans,bAutoReplaceAutoInc,bAcceptChange,dr.RowState);
+                DataRow[] drs;
+                // Select returns a fixed array, so accepting changes on a row inside the loop does not
+                // disturb the iteration.
+                drs = m_dtTable.Select(null,null,DataViewRowState.Deleted);
+                for(int i=0;i<drs.Length;i++)
+                {
+                    DataRow dr = drs[i];
+                    Execute(dr,con,trans,bAutoReplaceAutoInc,bAcceptChange,dr.RowState);
+                }
+                // ModifiedCurrent picks only rows still marked Modified; rows already accepted in the
+                // delete pass are not seen again.
+                drs = m_dtTable.Select(null,null,DataViewRowState.ModifiedCurrent);
+                for(int i=0;i<drs.Length;i++)
+                {
+                    DataRow dr = drs[i];
+                    Execute(dr,con,trans,bAutoReplaceAutoInc,bAcceptChange,dr.RowState);
+                }
+                drs = m_dtTable.Select(null,null,DataViewRowState.Added);
+                for(int i=0;i<drs.Length;i++)
+                {
+                    DataRow dr = drs[i];
+                    Execute(dr,con,trans,bAutoReplaceAutoInc,bAcceptChange,dr.RowState);
+                }
             }
-            // ModifiedCurrent picks only rows still marked Modified; rows already accepted in the
-            // delete pass are not seen again.
-            drs = m_dtTable.Select(null,null,DataViewRowState.ModifiedCurrent);
-            for(int i=0;i<drs.Length;i++)
+            else
             {
-                DataRow dr = drs[i];
-                Execute(dr,con,trans,bAutoReplaceAutoInc,bAcceptChange,dr.RowState);
-            }
-            drs = m_dtTable.Select(null,null,DataViewRowState.Added);
-            for(int i=0;i<drs.Length;i++)
-            {
-                DataRow dr = drs[i];
-                Execute(dr,con,trans,bAutoReplaceAutoInc,bAcceptChange,dr.RowState);
+                // Rows are kept in state during this loop, because accepting a deleted row removes it
+                // from Rows and would shift the indexes being walked.
+                DataRowCollection drc = (DataRowCollection)m_dtTable.Rows;
+
+                for(int i=0;i<drc.Count;i++)
+                {
+                    DataRow dr = (DataRow)drc[i];
+                    Execute(dr,con,trans,bAutoReplaceAutoInc, false, dr.RowState);
+                }
+
+                // Accepting once after the loop commits all rows only after every command has run
+                // without throwing.
+                if(bAcceptChange)
+                {
+                    m_dtTable.AcceptChanges();
+                }
             }
         }
-        else
+        finally
         {
-            // Rows are kept in state during this loop, because accepting a deleted row removes it
-            // from Rows and would shift the indexes being walked.
-            DataRowCollection drc = (DataRowCollection)m_dtTable.Rows;
-
-            for(int i=0;i<drc.Count;i++)
+            // Only a connection opened here is closed, also when a command throws; one opened by
+            // the caller stays open.
+            if(bNeedCloseCon)
             {
-                DataRow dr = (DataRow)drc[i];
-                Execute(dr,con,trans,bAutoReplaceAutoInc, false, dr.RowState);
+                con.Close();
             }
-
-            // Accepting once after the loop commits all rows only after every command has run
-            // without throwing.
-            if(bAcceptChange)
-            {
-                m_dtTable.AcceptChanges();
-            }
-        }
-        // Only a connection opened here is closed; one opened by the caller stays open. An
-        // exception before this point leaves it open.
-        if(bNeedCloseCon)
-        {
-            con.Close();
         }
     }
 

@@ -386,8 +386,11 @@ namespace LANBERIO
                 // Flushes the token still pending when the formula ends.
                 this.CheckLast(ref strVariant);
                 // A trial evaluation checks the syntax through the DataTable expression engine,
-                // with values taken from GetVariantValue.
-                decimal dResult=this.Calculate();
+                // with values taken from GetVariantValue; a division by a zero value is no syntax error.
+                try {
+                    decimal dResult=this.Calculate();
+                } catch (DivideByZeroException) {
+                }
             } catch (Exception e) {
                 this.m_strErrorMsg = e.Message;
                 return false;
