@@ -84,7 +84,7 @@ internal static partial class Module1
     /// <summary>
     /// 公式字符分类：1 括号，2 操作符（含IIF参数间的逗号），0 其它
     /// </summary>
-    internal static int afn(char ch)
+    internal static int GetFormulaCharCategory(char ch)
     {
         switch (ch)
         {
@@ -120,13 +120,13 @@ internal static partial class Module1
     }
 
     #region "BSTR"
-    internal static unsafe void agj(BstrWrapper* target, BstrWrapper* source)
+    internal static unsafe void CopyBstr(BstrWrapper* target, BstrWrapper* source)
     {
         IntPtr* pTarget = (IntPtr*)target;
         IntPtr pSource = *(IntPtr*)source;
         if (*pTarget != pSource)
         {
-            agk(target);
+            FreeBstr(target);
             if (pSource != IntPtr.Zero)
             {
                 *pTarget = Marshal.StringToBSTR(Marshal.PtrToStringBSTR(pSource));
@@ -134,7 +134,7 @@ internal static partial class Module1
         }
     }
 
-    internal static unsafe void agk(BstrWrapper* target)
+    internal static unsafe void FreeBstr(BstrWrapper* target)
     {
         IntPtr* pTarget = (IntPtr*)target;
         if (*pTarget != IntPtr.Zero)

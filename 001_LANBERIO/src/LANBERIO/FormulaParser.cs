@@ -102,12 +102,12 @@ namespace LANBERIO
         private string m_strErrorMsg;
         public FormulaParser(string strFormula)
         {
-            Initail();
+            Initial();
             Formula = strFormula;
         }
         public FormulaParser()
         {
-            Initail();
+            Initial();
         }
         protected virtual void Dispose(bool disposing) {
 		}
@@ -115,7 +115,7 @@ namespace LANBERIO
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
-        void Initail()
+        void Initial()
         {
             m_asArray=new List<Symbol>();
             m_strFormula = null;
@@ -331,7 +331,7 @@ namespace LANBERIO
 
         private int GetCharIndex(char ch)
         {
-            return Module1.afn(ch);
+            return Module1.GetFormulaCharCategory(ch);
         }
 
         #region "公式分解和赋值"
@@ -412,13 +412,13 @@ namespace LANBERIO
         public decimal Calculate()
         {
             List<string>variables=this.Variables;
-            SortedList<string, decimal> m_map=new SortedList<string, decimal>();
+            SortedList<string, decimal> map=new SortedList<string, decimal>();
             for (int i = 0; i < variables.Count;i++) {
                 string s = variables[i];
                 decimal value=GetVariantValue(s);
-                m_map[s] = value;
+                map[s] = value;
             }
-            return Calculate(m_map);
+            return Calculate(map);
         }
         /// <summary>
         /// 保存最后一次计算的结果

@@ -16,7 +16,7 @@ namespace LANBERIO {
         /// <summary>
         /// Shared across all instances.
         /// </summary>
-        private static Regex m_r = null;
+        private static Regex m_regex = null;
         public StringFormulaParser(string strFormula)
         {
             Initial();
@@ -55,10 +55,10 @@ namespace LANBERIO {
         /// </summary>
         private object Calculate(bool bString)
         {
-            if (m_r == null) {
-                m_r = new Regex(@"'(?:[^']|'')*'|\d[\w.]*|[^\W\d]\w*");
+            if (m_regex == null) {
+                m_regex = new Regex(@"'(?:[^']|'')*'|\d[\w.]*|[^\W\d]\w*");
             }
-            string strExpression = m_r.Replace(this.Formula, delegate(Match m) {
+            string strExpression = m_regex.Replace(this.Formula, delegate(Match m) {
                 object value;
                 if (!this.m_map.TryGetValue(m.Value, out value)) {
                     return m.Value;

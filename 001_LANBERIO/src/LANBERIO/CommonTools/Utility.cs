@@ -178,12 +178,12 @@ internal struct BstrWrapper
 
 	public static unsafe void CopyFrom(BstrWrapper* target, BstrWrapper* source)
 	{
-		Module1.agj(target, source);
+		Module1.CopyBstr(target, source);
 	}
 
 	public static unsafe void Release(BstrWrapper* target)
 	{
-		Module1.agk(target);
+		Module1.FreeBstr(target);
 	}
 }
 
@@ -878,10 +878,10 @@ namespace LANBERIO.CommonTools
 						handlerInitial(form.GetForm());
 					// ShowDialog blocks until the form closes. handlerInitial therefore runs
 					// before the form is visible and handlerEnd after it closes.
-					var reslut = form.op_MemberSelection().ShowDialog(owner);
+					var result = form.op_MemberSelection().ShowDialog(owner);
 					if (handlerEnd != null)
-						handlerEnd(form.GetForm(), reslut);
-					return reslut;
+						handlerEnd(form.GetForm(), result);
+					return result;
 				}
 			}
 			catch (System.Exception ee)
@@ -922,10 +922,10 @@ namespace LANBERIO.CommonTools
 				{
 					if (handlerInitial != null)
 						handlerInitial(form.GetForm());
-					var reslut = form.op_MemberSelection().ShowDialog(owner);
+					var result = form.op_MemberSelection().ShowDialog(owner);
 					if (handlerEnd != null)
-						handlerEnd(form.GetForm(), reslut);
-					return reslut;
+						handlerEnd(form.GetForm(), result);
+					return result;
 				}
 			}
 			catch (System.Exception ee)

@@ -2,7 +2,7 @@ using System;
 
 namespace DevExpress.Snap.Core.Native.Data.Implementations {
 	public class FatalError : Exception {
-		public FatalError(string m) : base(m) { }
+		public FatalError(string message) : base(message) { }
 	}
 	/// <summary>
 	/// Tokens chain through Next; Position records where the token starts.
