@@ -18,8 +18,7 @@ namespace LANBERIO
     {
         public ChineseCalendar()
         {
-            DateTime d = DateTime.Now;
-            this.m_dt = d;
+            this.m_dt = DateTime.Now;
         }
         public ChineseCalendar(DateTime dt)
         {
@@ -61,8 +60,7 @@ namespace LANBERIO
         {
             get
             {
-                string week = this.ShortWeek;
-                return "星期" + week;
+                return "星期" + this.ShortWeek;
             }
         }
         /// <summary>
@@ -98,9 +96,8 @@ namespace LANBERIO
         {
             get
             {
-                string month = "月";
                 // This only looks up the Gregorian month number, so it never shows a leap prefix.
-                return new string(ChineseCalendarNumberConvert.UIntToChineseMonth(this.m_dt.Month), 1) + month;
+                return new string(ChineseCalendarNumberConvert.UIntToChineseMonth(this.m_dt.Month), 1) + "月";
             }
         }
         /// <summary>
@@ -123,9 +120,7 @@ namespace LANBERIO
         {
             get
             {
-                string dayname = this.Day;
-                string monthname = this.Month;
-                return Year + monthname + dayname;
+                return Year + Month + Day;
             }
         }
         /// <summary>
@@ -148,13 +143,12 @@ namespace LANBERIO
         {
             get
             {
-                int leap;
                 // Within a year that has a leap month, GetMonth counts the leap month as its own
                 // slot, giving 1 to 13. The loop below turns that slot back into the month's name
                 // number.
                 int cMonth = m_calendar.GetMonth(this.m_dt);
                 int cYear = m_calendar.GetYear(this.m_dt);
-                leap = 0;
+                int leap = 0;
                 // Only the first leap slot from 3 up to the current slot is used. If one is found,
                 // every later slot moves down by one.
                 for (int i = 3; i <= cMonth; i++)
@@ -162,29 +156,25 @@ namespace LANBERIO
                     if (m_calendar.IsLeapMonth(cYear, i))
                     {
                         leap = i;
-                        if (leap > 0)
-                        {
-                            cMonth--;
-                        }
+                        cMonth--;
                         break;
                     }
                 }
-                string monthname = "月";
-                string _month_name = new string(ChineseCalendarNumberConvert.LunarToChineseMonth(cMonth));
+                string monthName = new string(ChineseCalendarNumberConvert.LunarToChineseMonth(cMonth));
 
-                string cLeapName;
+                string leapName;
                 // The prefix is added only when the date falls in the leap slot itself. For
                 // example, with the leap slot at 7, slot 7 becomes 6 and leap is 6 + 1, so it
                 // shows 闰六月. Slot 9 becomes 8, which is not the leap, so it shows 八月.
                 if (leap == cMonth + 1)
                 {
-                    cLeapName = "闰";
+                    leapName = "闰";
                 }
                 else
                 {
-                    cLeapName = "";
+                    leapName = "";
                 }
-                return cLeapName + _month_name + monthname;
+                return leapName + monthName + "月";
             }
         }
         /// <summary>
@@ -228,9 +218,7 @@ namespace LANBERIO
         {
             get
             {
-                string daycname = this.LunarDay;
-                string monthcname = this.LunarMonth;
-                return LunarYear + monthcname + daycname;
+                return LunarYear + LunarMonth + LunarDay;
             }
         }
     }

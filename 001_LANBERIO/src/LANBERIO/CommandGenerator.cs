@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Data.Common;
-using Null = System.DBNull;
 using System.ComponentModel;
 
 public abstract partial class CommandGenerator : IDisposable
@@ -147,7 +146,7 @@ public abstract partial class CommandGenerator : IDisposable
             case DataRowState.Modified:
                 // The update command is rebuilt for every modified row, since CreateUpdateCommand
                 // receives the row.
-                CreateUpdateCommand(dr); //没有用dr一样重新生成命令
+                CreateUpdateCommand(dr);
                 cmd = m_cmdUpdate;
                 break;
         }
@@ -224,11 +223,11 @@ public abstract partial class CommandGenerator : IDisposable
             {
                 // Rows are kept in state during this loop, because accepting a deleted row removes it
                 // from Rows and would shift the indexes being walked.
-                DataRowCollection drc = (DataRowCollection)m_dtTable.Rows;
+                DataRowCollection drc = m_dtTable.Rows;
 
                 for(int i=0;i<drc.Count;i++)
                 {
-                    DataRow dr = (DataRow)drc[i];
+                    DataRow dr = drc[i];
                     Execute(dr,con,trans,bAutoReplaceAutoInc, false, dr.RowState);
                 }
 
@@ -510,7 +509,7 @@ public abstract partial class CommandGenerator : IDisposable
         DataColumnCollection dcc = m_dtTable.Columns;
         for(int i=0;i<dcc.Count;i++)
         {
-            DataColumn dc = (DataColumn)dcc[i];
+            DataColumn dc = dcc[i];
             string strColName = dc.ColumnName.ToUpper();
             
             // Every table column not named in strUFs is ignored; for columns A, B, C and strUFs
@@ -835,7 +834,7 @@ public abstract partial class CommandGenerator : IDisposable
         int n = dcc.Count;
         for(int i=0;i<n;i++)
         {
-            DataColumn dc = (DataColumn)dcc[i];
+            DataColumn dc = dcc[i];
             if(dc.AutoIncrement)
             {
                 m_strAutoIncField = dc.ColumnName;
@@ -864,10 +863,10 @@ public abstract partial class CommandGenerator : IDisposable
         , bool bAcceptChange
     )
     {
-        DataRowCollection drc = (DataRowCollection)m_dtTable.Rows;
+        DataRowCollection drc = m_dtTable.Rows;
         for(int i=0;i<drc.Count;i++)
         {
-            DataRow dr = (DataRow)drc[i];
+            DataRow dr = drc[i];
             // Each row is run as an insert whatever its state, including unchanged and modified
             // rows.
             Execute(dr, con,trans,bAutoReplaceAutoInc,bAcceptChange, DataRowState.Added);

@@ -224,12 +224,7 @@ namespace LANBERIO
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
-            {
-                base.Dispose(disposing);
-            }
-            else
-                base.Dispose(disposing);
+            base.Dispose(disposing);
         }
     }
 }

@@ -156,8 +156,7 @@ namespace LANBERIO {
             }
             // The connection must already be open, since BeginTransaction is called on it
             // directly.
-            System.Data.Common.DbTransaction t=this.m_con.BeginTransaction();
-            m_trans.reset(t);
+            m_trans.reset(this.m_con.BeginTransaction());
         }
         public void Commit() {
             // Committing with no open transaction trips the assert in debug builds and does

@@ -146,7 +146,6 @@ namespace LANBERIO
                         // Order matters: "＝＝" is replaced before "＝", and "==" is folded to "="
                         // before "!=" becomes "<>". For example, "a！＝b" becomes "a!=b" and then
                         // "a<>b", and "%%" collapses to "%".
-                        StringBuilder ret= 
                         sb.Replace(" ","")
                                         .Replace("\r","")
                                         .Replace("\n","")
@@ -217,10 +216,8 @@ namespace LANBERIO
         {
             string str;//变量
             StringBuilder sb = new StringBuilder();
-            Symbol s;
-            foreach (Symbol symbol in this.m_asArray)
+            foreach (Symbol s in this.m_asArray)
             {
-                s = symbol;
                 if (s.m_eType == TypeEnum.Variable)
                 {
                     // Variables without a map entry are written back under their own names, so a
@@ -242,7 +239,6 @@ namespace LANBERIO
 
         private string GetRealString(SortedList<string, decimal> mv, bool bSimpleText)
         {
-            string strRet = null;
             StringBuilder sb = new StringBuilder();
             Symbol s;
             for (int i = 0; i < this.m_asArray.Count; i++)
@@ -296,8 +292,7 @@ namespace LANBERIO
                         break;
                 }
             }
-            strRet = sb.ToString();
-            return strRet;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -338,14 +333,14 @@ namespace LANBERIO
         public bool Parse()
         {
             try {
-                //新方案使用Data.DataColumn中的Excepssion实现计算
+                //新方案使用Data.DataColumn中的Expression实现计算
                 #region "格式化数据"
                 if (m_strFormula == null || m_strFormula.Length == 0) {
                     // Throw is caught below, so an empty or null formula makes Parse return false
                     // with the message in ErrorMsg.
                     this.Throw("公式为空");
                 }
-                {//
+                {
                     // Rejects the formula at the first character found in Chars, reporting that
                     // character.
                     int index = this.m_strFormula.IndexOfAny(this.Chars);
@@ -388,7 +383,7 @@ namespace LANBERIO
                 // A trial evaluation checks the syntax through the DataTable expression engine,
                 // with values taken from GetVariantValue; a division by a zero value is no syntax error.
                 try {
-                    decimal dResult=this.Calculate();
+                    this.Calculate();
                 } catch (DivideByZeroException) {
                 }
             } catch (Exception e) {
@@ -415,8 +410,7 @@ namespace LANBERIO
             SortedList<string, decimal> map=new SortedList<string, decimal>();
             for (int i = 0; i < variables.Count;i++) {
                 string s = variables[i];
-                decimal value=GetVariantValue(s);
-                map[s] = value;
+                map[s] = GetVariantValue(s);
             }
             return Calculate(map);
         }
@@ -464,8 +458,7 @@ namespace LANBERIO
         {
             // The base implementation gives 0 for every variable; subclasses override it to supply
             // real values.
-            decimal dValue = 0;
-            return dValue;
+            return 0;
         }
     }
 }

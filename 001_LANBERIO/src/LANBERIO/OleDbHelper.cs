@@ -20,7 +20,7 @@ namespace LANBERIO {
         {
             // Every command is enlisted in the current transaction; Transaction is null when none
             // is open, which means autocommit.
-            return new System.Data.OleDb.OleDbCommand(strSQL, (System.Data.OleDb.OleDbConnection)this.Connection, (System.Data.OleDb.OleDbTransaction)this.Transaction);
+            return new System.Data.OleDb.OleDbCommand(strSQL, this.Connection, this.Transaction);
         }
 
         public sealed override System.Data.Common.DbDataAdapter GetDataAdapter(string strSQL)
@@ -61,7 +61,7 @@ namespace LANBERIO {
             object[] restrictions = { null, null, strTableName, "TABLE" };
             // This schema query needs an open connection and does not run inside the current
             // transaction.
-            using (DataTable schema = ((OleDbConnection)Connection).GetOleDbSchemaTable(OleDbSchemaGuid.Tables, restrictions))
+            using (DataTable schema = Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, restrictions))
             {
                 return schema.Rows.Count > 0;
             }

@@ -22,7 +22,7 @@ namespace LANBERIO
         {
             // Every command is enlisted in the current transaction; Transaction is null when none
             // is open, which means autocommit.
-            return new System.Data.SqlClient.SqlCommand(strSQL, (System.Data.SqlClient.SqlConnection)this.Connection, (System.Data.SqlClient.SqlTransaction)this.Transaction);
+            return new System.Data.SqlClient.SqlCommand(strSQL, this.Connection, this.Transaction);
         }
 
         public sealed override System.Data.Common.DbDataAdapter GetDataAdapter(string strSQL)

@@ -57,15 +57,11 @@ class AutoHandle : IDisposable
 
     void cleanup() 
     {
-        IDisposable disposeTarget;
-
         // The handle is not cleared after disposal, so GetHandle still returns the disposed
         // transaction.
-        System.Data.Common.DbTransaction local2 = m_handle;
-        if( local2 != null )
+        if( m_handle != null )
         {
-            disposeTarget = local2;
-            disposeTarget.Dispose();
+            m_handle.Dispose();
         }
     }
 

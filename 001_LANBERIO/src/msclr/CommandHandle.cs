@@ -21,9 +21,8 @@ namespace msclr {
         }
 
         private void ReleaseHandle() {
-            IDisposable handle = m_handle;
-            if (handle != null) {
-                handle.Dispose();
+            if (m_handle != null) {
+                m_handle.Dispose();
             }
         }
 

@@ -391,10 +391,9 @@ namespace msclr
 		{
 			// Disposing does not clear m_handle, so a second Dispose disposes the stream again.
 			// FileStream tolerates a repeated Dispose.
-			IDisposable temp = m_handle;
 			if (m_handle != null)
 			{
-				temp.Dispose();
+				m_handle.Dispose();
 			}
 		}
 
@@ -437,10 +436,9 @@ namespace msclr
 
 		private void DestroyHandle()
 		{
-			IDisposable temp = m_handle;
 			if (m_handle != null)
 			{
-				temp.Dispose();
+				m_handle.Dispose();
 			}
 		}
 
@@ -483,10 +481,9 @@ namespace msclr
 
 		private void DestroyHandle()
 		{
-			IDisposable temp = m_handle;
 			if (m_handle != null)
 			{
-				temp.Dispose();
+				m_handle.Dispose();
 			}
 		}
 
@@ -534,10 +531,9 @@ namespace msclr
 
 		private void DestroyHandle()
 		{
-			IDisposable temp = m_handle;
 			if (m_handle != null)
 			{
-				temp.Dispose();
+				m_handle.Dispose();
 			}
 		}
 
@@ -674,8 +670,7 @@ namespace LANBERIO.CommonTools
 			string str = (strPWD == null) ? "" : strPWD;
 			// For example, a file "a.accdb" with password "x" gives
 			// Provider=Microsoft.ACE.OLEDB.12.0;Data Source=a.accdb;Jet OLEDB:Database Password=x.
-			string temp = $"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={strJetFileName};Jet OLEDB:Database Password={str}";
-			return temp;
+			return $"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={strJetFileName};Jet OLEDB:Database Password={str}";
 		}
 
 		/// <summary>
@@ -684,8 +679,7 @@ namespace LANBERIO.CommonTools
 		/// </summary>
 		public static string GetJetConnectionString(string strJetFileName)
 		{
-			string strPWD = "";
-			return GetACEConnectionString(strJetFileName, strPWD);
+			return GetACEConnectionString(strJetFileName, "");
 		}
 
 		public static string GetJetConnectionString(string strJetFileName, string strPWD)
